@@ -334,7 +334,7 @@ namespace Individual_Karma
                 ladders[0].GoToKarma(main.playerdata[0].karma);
             }
             else
-                if (count > num)
+                if (num >= 0 && count > num)
             {
                 main.WriteToLog("got here");
                 ladders[num].GoToKarma(main.playerdata[num].karma);

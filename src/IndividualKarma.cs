@@ -105,6 +105,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
                 foodBars = true;
             }
         }
+        MachineConnector.SetRegisteredOI(GUID, new Options());
         orig(self);
     }
 
@@ -131,10 +132,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
     private void SaveStateHook(On.SaveState.orig_ctor orig, SaveState self, SlugcatStats.Name saveStateNumber, PlayerProgression progression)
     {
         ClearData(true);
-        if (saveStateNumber == SlugcatStats.Name.Red)
-        {
-            startKarma = 2;
-        }
+        startKarma = saveStateNumber == SlugcatStats.Name.Red ? 2 : 0;
 
         if (ModManager.Expedition && Custom.rainWorld.ExpeditionMode)
         {
@@ -232,8 +230,8 @@ public class IndividualKarmaMain : BaseUnityPlugin
         }
         else if (ID == ProcessManager.ProcessID.GhostScreen)
         {
-            // Same 4 to 6 skip as KarmaCapIncreaseHook. Example: cap 4 becomes 6, cap 5 becomes 6.
-            CurrentCap += CurrentCap == 4 ? 2 : 1;
+            // Same step as KarmaCapIncreaseHook. Example: cap 4 becomes 6, cap 5 becomes 6, 9 stays 9.
+            CurrentCap += CurrentCap == 4 ? 2 : CurrentCap < 9 ? 1 : 0;
 
             foreach (PlayerData d in playerdata)
             {
@@ -347,20 +345,17 @@ public class IndividualKarmaMain : BaseUnityPlugin
 
                         if (array2[0] == "DEATHPERSISTENTSAVEDATA")
                         {
-                            // Splits without the angle brackets, so the dpSection pieces keep
-                            // stray bracket characters; the replacement text below relies on that
-                            // form.
-                            var dpAarray = System.Text.RegularExpressions.Regex.Split(array2[1], "dpA");
+                            var dpAarray = System.Text.RegularExpressions.Regex.Split(array2[1], "<dpA>");
                             foreach (var dpSection in dpAarray)
                             {
-                                var array3 = System.Text.RegularExpressions.Regex.Split(dpSection, "dpB");
+                                var array3 = System.Text.RegularExpressions.Regex.Split(dpSection, "<dpB>");
                                 if (array3[0] == "KARMA")
                                 {
                                     int oldKarma = int.TryParse(array3[1], out int result) ? result : 0;
                                     // KARMA is rewritten only when it differs from the current
                                     // average.
                                     if (oldKarma != currentAVG)
-                                        oldDeathData = dpSection;
+                                        oldDeathData = ">" + dpSection;
                                 }
                             }
                         }
@@ -372,7 +367,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
                         Logger.LogDebug("OLDDATA WAS EMPTY!");
 
                     if(oldDeathData != "")
-                        lines[i] = System.Text.RegularExpressions.Regex.Replace(lines[i], oldDeathData, "KARMA<dpB>" + currentAVG);
+                        lines[i] = System.Text.RegularExpressions.Regex.Replace(lines[i], oldDeathData, ">KARMA<dpB>" + currentAVG);
                     else
                         Logger.LogDebug("Karmadata WAS EMPTY!");
                 }
@@ -546,6 +541,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
                 if (!d.hadData)
                 {
                     d.karma = startKarma;
+                    d.startKarma = startKarma;
                 }
             }
 
