@@ -33,12 +33,10 @@ public class RainWorld
 
 public class MainLoopProcess
 {
-    public ProcessManager manager;
     public ProcessManager.ProcessID ID;
 
     public MainLoopProcess(ProcessManager manager, ProcessManager.ProcessID ID)
     {
-        this.manager = manager;
         this.ID = ID;
     }
 }

@@ -25,12 +25,10 @@ namespace HUD
     public class FadeCircle
     {
         public HUDCircle circle = new();
-        public FContainer container;
 
         public FadeCircle(HUD hud, float rad, float thickness, float speed, float lifeTime, float startThickness, Vector2 pos, FContainer container)
         {
             circle.pos = pos;
-            this.container = container;
         }
     }
 
@@ -177,10 +175,9 @@ namespace Menu
     {
         public class SaveGameData
         {
-            public SlugcatStats.Name slugcat;
         }
 
-        public static SaveGameData MineForSaveData(ProcessManager manager, SlugcatStats.Name slugcat) => new() { slugcat = slugcat };
+        public static SaveGameData MineForSaveData(ProcessManager manager, SlugcatStats.Name slugcat) => new();
     }
 }
 

@@ -188,12 +188,10 @@ public class AbstractPhysicalObject : AbstractWorldEntity
     }
 
     public AbstractObjectType type;
-    public PhysicalObject realizedObject;
 
     public AbstractPhysicalObject(World world, AbstractObjectType type, PhysicalObject realizedObject, WorldCoordinate pos) : base(world, pos)
     {
         this.type = type;
-        this.realizedObject = realizedObject;
     }
 }
 
