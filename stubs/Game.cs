@@ -8,14 +8,7 @@ using RWCustom;
 // The game's extensible enums: each value is one object, compared with ==.
 public class ExtEnumBase
 {
-    public readonly string value;
-
-    public ExtEnumBase(string value)
-    {
-        this.value = value;
-    }
-
-    public override string ToString() => value;
+    public ExtEnumBase(string value) { }
 }
 
 public class RainWorld
