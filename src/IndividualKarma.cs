@@ -277,8 +277,8 @@ public class IndividualKarmaMain : BaseUnityPlugin
         Logger.LogDebug($"saveCurrentState:{saveCurrentState} | saveMaps:{saveMaps} | saveMiscProg:{saveMiscProg}");
         WriteToLog($"currentcap = {CurrentCap}");
 
-        // The karma change is applied only once per completed session; SaveToDisk can run many
-        // times otherwise.
+        // The karma change is applied only once per completed session, then the flag is cleared;
+        // SaveToDisk can run many times otherwise.
         if (sessionCompleted)
         {
             foreach (PlayerData d in playerdata)
@@ -294,6 +294,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
                 d.starvedCycles = d.playerDied ? 0 : d.starvedCycles;
                 Logger.LogDebug($"Karma:{d.karma} | KarmaReinforced:{d.reinforcedKarma} | Died:{d.playerDied}");
             }
+            sessionCompleted = false;
 
             currentAVG = AVGOfPlayerKarma();
 
@@ -514,6 +515,15 @@ public class IndividualKarmaMain : BaseUnityPlugin
         if (!ModManager.CoopAvailable)
         {
             Logger.LogInfo("Coop not enabled, dont load data");
+            // The save's shared karma stands for every player and is the ladder's start, and
+            // stored KARMADATA is dropped so the next save does not add a second copy.
+            foreach (PlayerData d in playerdata)
+            {
+                d.karma = currentAVG;
+                d.startKarma = currentAVG;
+            }
+            prevAVG = currentAVG;
+            self.unrecognizedSaveStrings.RemoveAll(s => s.Contains("KARMADATA"));
         }
         else
         {

@@ -12,9 +12,9 @@ namespace Individual_Karma
         public void PlayerUpdateHook(On.Player.orig_Update orig, Player self, bool eu)
         {
             orig(self, eu);
-            // A living player has no pending death flower, so any stored spot is cleared once they
-            // are alive again.
-            if (!self.dead && main.playerdata[self.playerState.playerNumber].karmaFlowerPos != null)
+            // A living player in the spot's region has no pending death flower there, since loading
+            // the region places it; a spot in another region waits until that region loads.
+            if (!self.dead && main.playerdata[self.playerState.playerNumber].karmaFlowerPos != null && self.abstractCreature.world.IsRoomInRegion(main.playerdata[self.playerState.playerNumber].karmaFlowerPos.Value.room))
                 main.playerdata[self.playerState.playerNumber].karmaFlowerPos = null;
             if (self.room == null)
                 return;

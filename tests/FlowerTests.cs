@@ -87,6 +87,10 @@ public class FlowerTests : PluginTests
         Assert.Equal("10.2.1.-1", Cycle.Records(cycle.Saved)[1][4]);
 
         Cycle next = cycle.Next(2);
+        // Alive in a shelter of another region first: the spot waits for its own region.
+        World elsewhere = new(next.game, 20, 1);
+        Room shelter = new(next.game, elsewhere.abstractRooms[0], 30, 10);
+        new Player(new AbstractCreature(elsewhere, shelter.GetWorldCoordinate(new Vector2(50f, 30f)), new PlayerState(0)), shelter, new Vector2(50f, 30f), SlugcatStats.Name.White).Update(false);
         RegionState region = new(next.world);
         region.AdaptWorldToRegionState();
         region.AdaptWorldToRegionState();

@@ -11,6 +11,8 @@ public class SaveTests : PluginTests
         Cycle cycle = new(2, Cycle.Save(5, 3, (3, false, 0), (4, false, 0)));
         cycle.players[1].Die();
         cycle.saveState.SessionEnded(cycle.game, true, false);
+        // A later save in the same session does not count the cycle again.
+        cycle.progression.SaveToDisk(false, false, true);
 
         string saved = cycle.Saved;
         Assert.Single(saved.Split("<svA>"), s => s.StartsWith("KARMADATA"));
@@ -73,6 +75,20 @@ public class SaveTests : PluginTests
         Assert.Equal(0, cycle.Data(1).starvedCycles);
         // (4 + 2 + 0 + 7) / 4 = 3.25.
         Assert.Equal(3, cycle.saveState.deathPersistentSaveData.karma);
+    }
+
+    [Fact]
+    public void WithoutCoopTheSavesKarmaIsEveryPlayersStart()
+    {
+        ModManager.CoopAvailable = false;
+        Cycle cycle = new(1, Cycle.Save(5, 3, (1, false, 0)));
+        cycle.saveState.SessionEnded(cycle.game, true, false);
+        Menu.KarmaLadderScreen screen = new(cycle.manager, ProcessManager.ProcessID.SleepScreen);
+        cycle.game.CommunicateWithUpcomingProcess(screen);
+
+        Assert.Equal((3, 3), (screen.karmaLadder.displayKarma.x, screen.karmaLadder.subObjects.OfType<MiniKarmaLadder>().Single().karma.x));
+        Assert.Equal("4", Cycle.Death(cycle.Saved, "KARMA"));
+        Assert.Single(cycle.Saved.Split("<svA>"), s => s.StartsWith("KARMADATA"));
     }
 
     [Fact]
