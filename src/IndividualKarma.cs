@@ -10,9 +10,9 @@ namespace Individual_Karma;
 
 
 [BepInPlugin(
-    "TeltaDor.IndividualKarma",
-    "Indivudual Karma",
-    "0.0.1"
+    GUID,
+    NAME,
+    VERSION
     )]
 public class IndividualKarmaMain : BaseUnityPlugin
 {

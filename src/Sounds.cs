@@ -2,7 +2,6 @@ using RWCustom;
 using HUD;
 using UnityEngine;
 using System.Runtime.CompilerServices;
-using MonoMod.RuntimeDetour;
 
 namespace Individual_Karma
 {

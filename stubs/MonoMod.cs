@@ -4,14 +4,6 @@
 using UnityEngine;
 using RWCustom;
 
-namespace MonoMod.RuntimeDetour
-{
-    // Only imported by the plug-in; the On.* events below take the place of its detours.
-    public class Hook
-    {
-    }
-}
-
 namespace On
 {
     public static class RainWorld
