@@ -210,8 +210,8 @@ namespace Individual_Karma
                     {
                         // Ticks 105 to 129 shrink the radius by up to 2 per tick, following a sine
                         // arch, while the fade dips to 0.5 at the midpoint (tick 117).
-                        self.GetData().rad -= Mathf.Pow(Mathf.Sin(Mathf.InverseLerp(104f, 130f, (float)self.GetData().reinforceAnimation) * 3.1415927f), 0.5f) * 2f;
-                        self.GetData().fade = 1f - Mathf.Pow(Mathf.Sin(Mathf.InverseLerp(104f, 130f, (float)self.GetData().reinforceAnimation) * 3.1415927f), 0.5f) * 0.5f;
+                        self.GetData().rad -= Mathf.Pow(Mathf.Sin(Mathf.InverseLerp(104f, 130f, self.GetData().reinforceAnimation) * Mathf.PI), 0.5f) * 2f;
+                        self.GetData().fade = 1f - Mathf.Pow(Mathf.Sin(Mathf.InverseLerp(104f, 130f, self.GetData().reinforceAnimation) * Mathf.PI), 0.5f) * 0.5f;
                     }
                     else
                         if (self.GetData().reinforceAnimation > 130)
@@ -219,7 +219,7 @@ namespace Individual_Karma
                         self.GetData().fade = 1f;
                         // After tick 130 the radius grows again by a sine bump over ticks 130 to
                         // 140, then is reset to 11.25 at 135.
-                        self.GetData().rad += Mathf.Sin(Mathf.Pow(Mathf.InverseLerp(130f, 140f, (float)self.GetData().reinforceAnimation), 0.2f) * 3.1415927f) * 5f;
+                        self.GetData().rad += Mathf.Sin(Mathf.Pow(Mathf.InverseLerp(130f, 140f, self.GetData().reinforceAnimation), 0.2f) * Mathf.PI) * 5f;
 
                         if (self.GetData().reinforceAnimation == 134)
                         {

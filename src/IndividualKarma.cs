@@ -267,8 +267,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
         }
         // The old entry is used as a regex pattern; if no KARMA entry was found, oldData stays
         // empty.
-        string output = System.Text.RegularExpressions.Regex.Replace(saveString, oldData, ">KARMA<dpB>" + currentAVG);
-        return output;
+        return System.Text.RegularExpressions.Regex.Replace(saveString, oldData, ">KARMA<dpB>" + currentAVG);
     }
 
     private bool SaveToDiskHook(On.PlayerProgression.orig_SaveToDisk orig, PlayerProgression self, bool saveCurrentState, bool saveMaps, bool saveMiscProg)
@@ -409,7 +408,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
         }
 
         // Death screen is skipped while another process switch is already pending.
-        if (!(self.manager.upcomingProcess != null))
+        if (self.manager.upcomingProcess == null)
         {
             if (self.IsStorySession && self.GetStorySession.RedIsOutOfCycles && !self.rainWorld.ExpeditionMode)
             {

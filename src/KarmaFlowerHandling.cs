@@ -30,8 +30,7 @@ namespace Individual_Karma
                     // in a bad place lands where a teammate stands.
                     foreach (AbstractCreature abstractCreature in self.room.game.Players)
                     {
-                        Creature realizedCreature;
-                        if ((realizedCreature = abstractCreature.realizedCreature) != null && realizedCreature.dead)
+                        if (abstractCreature.realizedCreature != null && abstractCreature.realizedCreature.dead)
                             (abstractCreature.realizedCreature as Player).karmaFlowerGrowPos = self.karmaFlowerGrowPos;
                     }
                 }

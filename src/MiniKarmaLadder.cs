@@ -234,20 +234,19 @@ namespace Individual_Karma
                     }
 
                     // Once the drift passes 5 units, direction turns and it heads back down.
-                    if (Mathf.Abs(this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) >= 5f)
+                    if (Mathf.Abs(this.karmaSymbols[this.karma.x].y - this.pos.y) >= 5f)
                     {
                         this.scrollVel = -0.5f;
                         this.dir = false;
                     }
                     else
-                        if (((Mathf.Abs(this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) <= 0.5f) || ((this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) < 0f && this.scrollVel < 0f) || ((this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) > 0f && this.scrollVel > 0f)) && !this.dir)
+                        if (((Mathf.Abs(this.karmaSymbols[this.karma.x].y - this.pos.y) <= 0.5f) || ((this.karmaSymbols[this.karma.x].y - this.pos.y) < 0f && this.scrollVel < 0f) || ((this.karmaSymbols[this.karma.x].y - this.pos.y) > 0f && this.scrollVel > 0f)) && !this.dir)
                     {
                         // Snaps every symbol onto the 25-unit grid so drift from the float
                         // scrolling doesn't build up.
                         for (int k = 0; k < this.karmaSymbols.Count; k++)
                         {
-                            int num2 = (k - this.karma.x) * 25;
-                            this.karmaSymbols[k].y = this.pos.y + (float)num2;
+                            this.karmaSymbols[k].y = this.pos.y + (k - this.karma.x) * 25;
                         }
                         this.Pulse();
                         this.scrollVel = 0f;
@@ -267,18 +266,17 @@ namespace Individual_Karma
                         this.scrollVel = Mathf.Lerp(this.scrollVel, 0.1f, 0.05f);
                     }
 
-                    if (Mathf.Abs(this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) >= 5f)
+                    if (Mathf.Abs(this.karmaSymbols[this.karma.x].y - this.pos.y) >= 5f)
                     {
                         this.scrollVel = 0.5f;
                         this.dir = false;
                     }
                     else
-                        if (((Mathf.Abs(this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) <= 0.5f) || ((this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) < 0f && this.scrollVel < 0f) || ((this.karmaSymbols.ToArray()[this.karma.x].y - this.pos.y) > 0f && this.scrollVel > 0f)) && !this.dir)
+                        if (((Mathf.Abs(this.karmaSymbols[this.karma.x].y - this.pos.y) <= 0.5f) || ((this.karmaSymbols[this.karma.x].y - this.pos.y) < 0f && this.scrollVel < 0f) || ((this.karmaSymbols[this.karma.x].y - this.pos.y) > 0f && this.scrollVel > 0f)) && !this.dir)
                     {
                         for (int l = 0; l < this.karmaSymbols.Count; l++)
                         {
-                            int num3 = (l - this.karma.x) * 25;
-                            this.karmaSymbols[l].y = this.pos.y + (float)num3;
+                            this.karmaSymbols[l].y = this.pos.y + (l - this.karma.x) * 25;
                         }
                         this.Pulse();
                         this.scrollVel = 0f;
@@ -291,12 +289,11 @@ namespace Individual_Karma
                 {
                     // Passing the target in the direction of travel ends the move; the symbols are
                     // snapped onto it.
-                    if (((this.karmaSymbols.ToArray()[this.moveToKarma].y - this.pos.y < 0f) && this.scrollVel < 0f) || ((this.karmaSymbols.ToArray()[this.moveToKarma].y - this.pos.y) > 0f && this.scrollVel > 0f))
+                    if (((this.karmaSymbols[this.moveToKarma].y - this.pos.y < 0f) && this.scrollVel < 0f) || ((this.karmaSymbols[this.moveToKarma].y - this.pos.y) > 0f && this.scrollVel > 0f))
                     {
                         for (int m = 0; m < this.karmaSymbols.Count; m++)
                         {
-                            int num4 = (m - this.moveToKarma) * 25;
-                            this.karmaSymbols[m].y = this.pos.y + (float)num4;
+                            this.karmaSymbols[m].y = this.pos.y + (m - this.moveToKarma) * 25;
                         }
                         this.Pulse();
                         this.scrollVel = 0f;
@@ -305,7 +302,7 @@ namespace Individual_Karma
                         this.graphics.StartLadder(this.num + 1, this.owner as KarmaLadder);
                     }
                     else
-                        if (Mathf.Abs(this.karmaSymbols.ToArray()[this.moveToKarma].y - this.pos.y) < 0.25f)
+                        if (Mathf.Abs(this.karmaSymbols[this.moveToKarma].y - this.pos.y) < 0.25f)
                     {
                         this.Pulse();
                         this.scrollVel = 0f;
@@ -314,7 +311,7 @@ namespace Individual_Karma
                         this.graphics.StartLadder(this.num + 1, this.owner as KarmaLadder);
                     }
                     else
-                        if (Mathf.Abs(this.karmaSymbols.ToArray()[this.moveToKarma].y - this.pos.y) < 5f)
+                        if (Mathf.Abs(this.karmaSymbols[this.moveToKarma].y - this.pos.y) < 5f)
                     {
                         // Within 5 units speed is set to ±0.5 in the current direction, so it
                         // doesn't overshoot.
@@ -324,7 +321,7 @@ namespace Individual_Karma
                     {
                         // Velocity eases toward the signed karma distance, so larger jumps scroll
                         // faster; for example from 1 to 4 it eases toward -3.
-                        this.scrollVel = Mathf.Lerp(this.scrollVel, (float)(this.karma.x - this.moveToKarma), 0.05f);
+                        this.scrollVel = Mathf.Lerp(this.scrollVel, this.karma.x - this.moveToKarma, 0.05f);
                     }
                 }
             }

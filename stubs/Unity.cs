@@ -44,6 +44,7 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float PI = MathF.PI;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
         public static float InverseLerp(float a, float b, float value) => a == b ? 0f : Math.Clamp((value - a) / (b - a), 0f, 1f);
         public static float Max(float a, float b) => Math.Max(a, b);
