@@ -90,12 +90,12 @@ namespace Individual_Karma
 
             // Follows the arrow's own alpha curve (power 0.7) so the symbol fades in step with the
             // arrow.
-            float num = Mathf.Pow(Mathf.Max(0f, Mathf.Lerp(self.lastAlpha, self.alpha, timeStacker)), 0.7f);
+            float alpha = Mathf.Pow(Mathf.Max(0f, Mathf.Lerp(self.lastAlpha, self.alpha, timeStacker)), 0.7f);
 
             // While the player waits in a shortcut and isn't hidden, the symbol is fully opaque.
             if (self.shortcutWaitTime > 0 && !self.hide)
             {
-                num = 1f;
+                alpha = 1f;
             }
 
             if (self.GetData().PlayerKarma != null)
@@ -111,10 +111,10 @@ namespace Individual_Karma
 
             // Alpha eases 10% per frame toward its goal instead of snapping; forceVisibleCounter
             // overrides the goal with 1 during reinforcement.
-            self.GetData().PlayerKarma.alpha = self.GetData().forceVisibleCounter > 0 ? Mathf.Lerp(self.GetData().PlayerKarma.alpha, 1, 0.1f) :  Mathf.Lerp(self.GetData().PlayerKarma.alpha, num, 0.1f);
+            self.GetData().PlayerKarma.alpha = self.GetData().forceVisibleCounter > 0 ? Mathf.Lerp(self.GetData().PlayerKarma.alpha, 1, 0.1f) :  Mathf.Lerp(self.GetData().PlayerKarma.alpha, alpha, 0.1f);
             // The ring is shown only when this player's karma is reinforced, and RingSubtract is
             // taken off after easing, floored at 0.
-            self.GetData().PlayerRing.alpha = main.playerdata[self.PlayerState.playerNumber].reinforcedKarma ? self.GetData().forceVisibleCounter > 0 ? Mathf.Max(Mathf.Lerp(self.GetData().PlayerRing.alpha, 1, 0.1f) - self.GetData().RingSubtract, 0) : Mathf.Max(Mathf.Lerp(self.GetData().PlayerRing.alpha, num, 0.1f) - self.GetData().RingSubtract, 0) : 0;
+            self.GetData().PlayerRing.alpha = main.playerdata[self.PlayerState.playerNumber].reinforcedKarma ? self.GetData().forceVisibleCounter > 0 ? Mathf.Max(Mathf.Lerp(self.GetData().PlayerRing.alpha, 1, 0.1f) - self.GetData().RingSubtract, 0) : Mathf.Max(Mathf.Lerp(self.GetData().PlayerRing.alpha, alpha, 0.1f) - self.GetData().RingSubtract, 0) : 0;
         }
 
         public void ArrowClearHook(On.JollyCoop.JollyHUD.JollyPlayerSpecificHud.JollyPlayerArrow.orig_ClearSprites orig, JollyPlayerSpecificHud.JollyPlayerArrow self)
@@ -176,9 +176,9 @@ namespace Individual_Karma
             {
                 // All HUD fade circles are moved, not only this arrow's, so each follows the
                 // symbol while the animation runs.
-                foreach (FadeCircle i in self.jollyHud.hud.fadeCircles)
+                foreach (FadeCircle fadeCircle in self.jollyHud.hud.fadeCircles)
                 {
-                    i.circle.pos = self.GetData().pos;
+                    fadeCircle.circle.pos = self.GetData().pos;
                 }
 
                 // The sequence only advances while the player is not yet reinforced; once the flag
@@ -256,9 +256,9 @@ namespace Individual_Karma
         /// </summary>
         public void AnimateKarmaReinforcement(int playernum)
         {
-            foreach (JollyPlayerSpecificHud.JollyPlayerArrow i in arrows)
+            foreach (JollyPlayerSpecificHud.JollyPlayerArrow arrow in arrows)
             {
-                if (i.PlayerState.playerNumber == playernum) i.GetData().reinforceAnimation = 0;
+                if (arrow.PlayerState.playerNumber == playernum) arrow.GetData().reinforceAnimation = 0;
             }
         }
 

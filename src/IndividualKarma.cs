@@ -255,14 +255,14 @@ public class IndividualKarmaMain : BaseUnityPlugin
         string saveString = orig(self, saveAsIfPlayerDied, saveAsIfPlayerQuit);
         // Writes the players' average over the KARMA entry in the death-persistent string, so the
         // saved shared karma matches the per-player data.
-        string[] array = System.Text.RegularExpressions.Regex.Split(saveString, "<dpA>");
+        string[] sections = System.Text.RegularExpressions.Regex.Split(saveString, "<dpA>");
         string oldData = "";
-        foreach (string text in array)
+        foreach (string section in sections)
         {
-            string[] array2 = System.Text.RegularExpressions.Regex.Split(text, "<dpB>");
-            if (array2[0] == "KARMA")
+            string[] fields = System.Text.RegularExpressions.Regex.Split(section, "<dpB>");
+            if (fields[0] == "KARMA")
             {
-                oldData = ">KARMA<dpB>" + array2[1];
+                oldData = ">KARMA<dpB>" + fields[1];
             }
         }
         // The old entry is used as a regex pattern; if no KARMA entry was found, oldData stays
@@ -331,27 +331,27 @@ public class IndividualKarmaMain : BaseUnityPlugin
 
             for (int i = 0; i < lines.Length; i++)
             {
-                string[] array = System.Text.RegularExpressions.Regex.Split(lines[i], "<progDivB>");
-                if (array[0] == "SAVE STATE")
+                string[] progFields = System.Text.RegularExpressions.Regex.Split(lines[i], "<progDivB>");
+                if (progFields[0] == "SAVE STATE")
                 {
-                    var svAarray = System.Text.RegularExpressions.Regex.Split(array[1], "<svA>");
-                    foreach (var svSection in svAarray)
+                    var svSections = System.Text.RegularExpressions.Regex.Split(progFields[1], "<svA>");
+                    foreach (var svSection in svSections)
                     {
-                        var array2 = System.Text.RegularExpressions.Regex.Split(svSection, "<svB>");
-                        if (array2[0] == "KARMADATA")
+                        var svFields = System.Text.RegularExpressions.Regex.Split(svSection, "<svB>");
+                        if (svFields[0] == "KARMADATA")
                         {
-                            oldData = array2[1];
+                            oldData = svFields[1];
                         }
 
-                        if (array2[0] == "DEATHPERSISTENTSAVEDATA")
+                        if (svFields[0] == "DEATHPERSISTENTSAVEDATA")
                         {
-                            var dpAarray = System.Text.RegularExpressions.Regex.Split(array2[1], "<dpA>");
-                            foreach (var dpSection in dpAarray)
+                            var dpSections = System.Text.RegularExpressions.Regex.Split(svFields[1], "<dpA>");
+                            foreach (var dpSection in dpSections)
                             {
-                                var array3 = System.Text.RegularExpressions.Regex.Split(dpSection, "<dpB>");
-                                if (array3[0] == "KARMA")
+                                var dpFields = System.Text.RegularExpressions.Regex.Split(dpSection, "<dpB>");
+                                if (dpFields[0] == "KARMA")
                                 {
-                                    int oldKarma = int.TryParse(array3[1], out int result) ? result : 0;
+                                    int oldKarma = int.TryParse(dpFields[1], out int result) ? result : 0;
                                     // KARMA is rewritten only when it differs from the current
                                     // average.
                                     if (oldKarma != currentAVG)
@@ -386,7 +386,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
         {
             // Mirrors the expedition game over, but per-player karma is counted too: if every
             // player is at 0 karma and none is reinforced, the run ends.
-            if ((Expedition.ExpeditionGame.activeUnlocks.Contains("bur-doomed") || PlayersMinKarma()) && !self.GetStorySession.saveState.deathPersistentSaveData.reinforcedKarma)
+            if ((Expedition.ExpeditionGame.activeUnlocks.Contains("bur-doomed") || AllPlayersAtMinKarma()) && !self.GetStorySession.saveState.deathPersistentSaveData.reinforcedKarma)
             {
                 if (Expedition.ExpeditionGame.runData == null)
                 {
@@ -600,29 +600,29 @@ public class IndividualKarmaMain : BaseUnityPlugin
     {
         Logger.LogDebug("Loading Data");
 
-        var ai = System.Text.RegularExpressions.Regex.Split(data, "<svA>");
-        foreach (string text in ai)
+        var sections = System.Text.RegularExpressions.Regex.Split(data, "<svA>");
+        foreach (string section in sections)
         {
-            var array = System.Text.RegularExpressions.Regex.Split(text, "<svB>");
+            var fields = System.Text.RegularExpressions.Regex.Split(section, "<svB>");
 
-            if (array[0] == "KARMADATA")
+            if (fields[0] == "KARMADATA")
             {
                 Logger.LogDebug("KARMADATA Found");
-                Logger.LogDebug("KARMADATA = " + array[1]);
+                Logger.LogDebug("KARMADATA = " + fields[1]);
 
-                var k = System.Text.RegularExpressions.Regex.Split(array[1], "<kdA>");
-                foreach (string data2 in k)
+                var records = System.Text.RegularExpressions.Regex.Split(fields[1], "<kdA>");
+                foreach (string record in records)
                 {
-                    Logger.LogDebug("karmadata = " + data2);
+                    Logger.LogDebug("karmadata = " + record);
 
-                    var array2 = System.Text.RegularExpressions.Regex.Split(data2, "<kdB>");
+                    var recordFields = System.Text.RegularExpressions.Regex.Split(record, "<kdB>");
                     // Missing or unreadable fields fall back to 0, false or "null" instead of
                     // throwing.
-                    int pNum = array2.Length > 0 ? (int.TryParse(array2[0], out int result) ? result : 0) : 0;
-                    int karma = array2.Length > 1 ? (int.TryParse(array2[1], out int result1) ? result1 : 0) : 0;
-                    bool REINFORCED = array2.Length > 2 ? (bool.TryParse(array2[2], out bool result2) ? result2 : false) : false;
-                    int cycles = array2.Length > 3 ? (int.TryParse(array2[3], out int result3) ? result3 : 0) : 0;
-                    string flowerstring = array2.Length > 4 ? array2[4] : "null";
+                    int pNum = recordFields.Length > 0 ? (int.TryParse(recordFields[0], out int result) ? result : 0) : 0;
+                    int karma = recordFields.Length > 1 ? (int.TryParse(recordFields[1], out int result1) ? result1 : 0) : 0;
+                    bool reinforced = recordFields.Length > 2 ? (bool.TryParse(recordFields[2], out bool result2) ? result2 : false) : false;
+                    int cycles = recordFields.Length > 3 ? (int.TryParse(recordFields[3], out int result3) ? result3 : 0) : 0;
+                    string flowerstring = recordFields.Length > 4 ? recordFields[4] : "null";
                     
                     if (pNum == -1)
                     {
@@ -631,9 +631,9 @@ public class IndividualKarmaMain : BaseUnityPlugin
                     }
                     else
                     {
-                        Logger.LogDebug($"Player {pNum} set to | Karma:{karma} | KarmaReinforced:{REINFORCED} | starvedcycles:{cycles} | KarmaFlowerPos:{flowerstring}");
+                        Logger.LogDebug($"Player {pNum} set to | Karma:{karma} | KarmaReinforced:{reinforced} | starvedcycles:{cycles} | KarmaFlowerPos:{flowerstring}");
                         // A player number outside 0 to 3 would overflow the four-slot array.
-                        playerdata[pNum] = new PlayerData(karma, REINFORCED, cycles, flowerstring == "null" ? null : WorldCoordinate.FromString(flowerstring));
+                        playerdata[pNum] = new PlayerData(karma, reinforced, cycles, flowerstring == "null" ? null : WorldCoordinate.FromString(flowerstring));
                         playerdata[pNum].hadData = true;
                     }
                 }
@@ -644,7 +644,7 @@ public class IndividualKarmaMain : BaseUnityPlugin
 
     }
 
-    private bool PlayersMinKarma()
+    private bool AllPlayersAtMinKarma()
     {
         foreach(PlayerData d in playerdata)
         {

@@ -62,11 +62,11 @@ namespace Individual_Karma
         {
             AbstractCreature player = null;
             // Only the first player flagged by PlayerDieHook is handled on each call.
-            foreach (AbstractCreature abstractCreature4 in self.Players)
+            foreach (AbstractCreature abstractCreature in self.Players)
             {
-                if (abstractCreature4.realizedCreature != null && main.playerdata[(abstractCreature4.state as PlayerState).playerNumber].placeKarmaFlower)
+                if (abstractCreature.realizedCreature != null && main.playerdata[(abstractCreature.state as PlayerState).playerNumber].placeKarmaFlower)
                 {
-                    player = abstractCreature4;
+                    player = abstractCreature;
                     break;
                 }
             }

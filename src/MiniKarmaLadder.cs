@@ -204,8 +204,8 @@ namespace Individual_Karma
             {
                 // Fades the ring by 5% per frame, with a random ±0.1 flicker one tick in ten each
                 // way; when hidden, alpha goes back to 1 for next time.
-                int num = RXRandom.Range(0, 10);
-                this.reinforcedSprite.alpha = Mathf.Lerp(this.reinforcedSprite.alpha, 0f, 0.05f) + ((num == 1) ? RXRandom.Range(-0f, -0.1f) : 0f) + ((num == 9) ? RXRandom.Range(0f, 0.1f) : 0f);
+                int roll = RXRandom.Range(0, 10);
+                this.reinforcedSprite.alpha = Mathf.Lerp(this.reinforcedSprite.alpha, 0f, 0.05f) + ((roll == 1) ? RXRandom.Range(-0f, -0.1f) : 0f) + ((roll == 9) ? RXRandom.Range(0f, 0.1f) : 0f);
                 if (this.reinforcedSprite.alpha <= 0f)
                 {
                     this.reinforcedSprite.isVisible = false;
@@ -330,11 +330,11 @@ namespace Individual_Karma
         public override void GrafUpdate(float timeStacker)
         {
             base.GrafUpdate(timeStacker);
-            foreach (FSprite i in karmaSymbols)
+            foreach (FSprite symbol in karmaSymbols)
             {
                 // Moves each symbol by a fraction of scrollVel every frame; the step depends on
                 // frame timing, not update ticks.
-                i.y = Mathf.Lerp(i.y, i.y + scrollVel, timeStacker);
+                symbol.y = Mathf.Lerp(symbol.y, symbol.y + scrollVel, timeStacker);
             }
         }
 
